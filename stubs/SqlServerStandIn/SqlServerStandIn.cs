@@ -121,7 +121,7 @@ namespace SqlServerStandIn
                         await SendAsync(stream, reply);
                     }
                 }
-                catch (Exception e) when (e is IOException || e is EndOfStreamException)
+                catch (IOException)
                 {
                     // the client closed the connection
                 }
