@@ -74,6 +74,7 @@ namespace Quadavan.CaseStateApi.Tests
         {
             var result = Assert.IsType<ExceptionResult>(await Search("1002", WithClientId()));
             Assert.Equal(500, result.StatusCode);
+            Assert.False(result.IncludeErrorDetail);
         }
 
         [Fact]

@@ -100,8 +100,9 @@ namespace Quadavan.CaseStateApi.OrderHistory
             catch (Exception e)
             {
                 // Every exception here, including the data errors thrown by validation and
-                // grouping, becomes a 500.
-                return new ExceptionResult(e,true)
+                // grouping, becomes a 500. Its details go to the log, not to the caller.
+                log.LogError(e, "CaseStateOrderHistorySearchApi failed, invocationID=" + invocationId);
+                return new ExceptionResult(e,false)
                 {
                     StatusCode = 500,
                 };
