@@ -41,15 +41,15 @@ namespace Quadavan.CaseStateApi.OrderHistory
             String invocationId = context.InvocationId.ToString();
 
             log.LogInformation("C# HTTP trigger function processed an order history search request with SapOrderNumber: " + sapOrderNumber + ",X-Client-ID=" + xclientId + " invocationID=" + invocationId);
-            CaseStateOrderHistoryRequest requestFroWustom = new CaseStateOrderHistoryRequest();
+            CaseStateOrderHistoryRequest orderHistoryRequest = new CaseStateOrderHistoryRequest();
 
-            requestFroWustom.SapOrderNumber = sapOrderNumber;
+            orderHistoryRequest.SapOrderNumber = sapOrderNumber;
 
             try
             {
                 var repo = CaseStateOrderHistoryRepository.Instance;
                 // Dapper's buffered query returns a List, which is what lets this cast succeed.
-                IList<CaseStateHistoryAPI> rawhistoryList = (IList<CaseStateHistoryAPI>)await repo.GetOrderHistoryAsync(requestFroWustom);
+                IList<CaseStateHistoryAPI> rawhistoryList = (IList<CaseStateHistoryAPI>)await repo.GetOrderHistoryAsync(orderHistoryRequest);
 
                 int historyCount = rawhistoryList.Count;
 
