@@ -51,8 +51,6 @@ namespace Quadavan.CaseStateApi.OrderHistory
                 // Dapper's buffered query returns a List, which is what lets this cast succeed.
                 IList<CaseStateHistoryAPI> rawhistoryList = (IList<CaseStateHistoryAPI>)await repo.GetOrderHistoryAsync(orderHistoryRequest);
 
-                int historyCount = rawhistoryList.Count;
-
                 CaseStateHistorySummary summary = new CaseStateHistorySummary();
                 // The validator above already accepted the number as a long, so this conversion
                 // parses.
@@ -62,7 +60,7 @@ namespace Quadavan.CaseStateApi.OrderHistory
                 req.HttpContext.Response.Headers.Add("X-Client-ID", xclientId);
 
                 
-                if (historyCount > 0)
+                if (rawhistoryList.Count > 0)
 
                 {
                    
@@ -74,7 +72,7 @@ namespace Quadavan.CaseStateApi.OrderHistory
                     // If rows exist but none is at level 1, the list is empty and this index
                     // throws, which also ends in a 500.
                     summary.ClinID = summary.DoctorFacingOrderStatusList[0].ClinID;
-                    summary.Validated = ((summary.DoctorFacingOrderStatusList[0].Validated == 1) ? true : false);
+                    summary.Validated = summary.DoctorFacingOrderStatusList[0].Validated == 1;
                     IList<CaseStateShipmentsEstimatesAPI> rawEstimateList = (IList<CaseStateShipmentsEstimatesAPI>)await repo.GetEstimateAsync(long.Parse(sapOrderNumber));
                     // With zero or several estimate rows, the estimate is left out of the
                     // response.
@@ -82,8 +80,7 @@ namespace Quadavan.CaseStateApi.OrderHistory
                     {    
                         // The estimator contains no await, so its task is already complete and
                         // .Result does not block.
-                        var estimate = CaseStateOrderStatusEstimator.GetCaseStateEstimate(rawEstimateList[0]).Result;
-                        summary.DoctorFacingOrderStatusEstimate = estimate;
+                        summary.DoctorFacingOrderStatusEstimate = CaseStateOrderStatusEstimator.GetCaseStateEstimate(rawEstimateList[0]).Result;
                     }
                     log.LogInformation("CaseStateOrderHistorySearchApi Response:" + JsonConvert.SerializeObject(summary));
                     return new OkObjectResult(summary);
