@@ -41,7 +41,7 @@ namespace Quadavan.CaseStateApi.Repository
                     await connection.OpenAsync();
                     // The order number goes in as a Dapper parameter and is not spliced into the
                     // SQL text. The paging and sort fields of the request do not reach the query.
-                    return await SqlMapper.QueryAsync<CaseStateHistoryAPI>(connection, CaseStateOrderHistoryQueryFactory.GenerateHistoryListSqlQuery(), new { SapOrderNumber = req.SapOrderNumber }, transaction: null, commandTimeout: CaseStateApiUtils.GetSqlDbConnectionTimeout());
+                    return await connection.QueryAsync<CaseStateHistoryAPI>(CaseStateOrderHistoryQueryFactory.GenerateHistoryListSqlQuery(), new { SapOrderNumber = req.SapOrderNumber }, transaction: null, commandTimeout: CaseStateApiUtils.GetSqlDbConnectionTimeout());
 
                 }
                 catch(Exception e)
@@ -64,7 +64,7 @@ namespace Quadavan.CaseStateApi.Repository
                 try
                 {
                     await connection.OpenAsync();
-                    return await SqlMapper.QueryAsync<CaseStateShipmentsEstimatesAPI>(connection, CaseStateOrderHistoryQueryFactory.GenerateEstimateSqlQuery(), new { SapOrderNumber = sapOrderNumber }, transaction: null, commandTimeout: CaseStateApiUtils.GetSqlDbConnectionTimeout());
+                    return await connection.QueryAsync<CaseStateShipmentsEstimatesAPI>(CaseStateOrderHistoryQueryFactory.GenerateEstimateSqlQuery(), new { SapOrderNumber = sapOrderNumber }, transaction: null, commandTimeout: CaseStateApiUtils.GetSqlDbConnectionTimeout());
 
                 }
                 catch (Exception e)
